@@ -3,7 +3,6 @@ using Telnorex.CoffreFort.Portail.DAL.Api;
 using Telnorex.CoffreFort.Portail.Model;
 using Telnorex.CoffreFort.PortailWeb.Providers;
 using Telnorex.CoffreFort.PortailWeb.Shared.SelectUserRole;
-using Telnorex.CoffreFort.Shared.Bll;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Authorization;

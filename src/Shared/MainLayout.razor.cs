@@ -52,7 +52,7 @@ namespace Telnorex.CoffreFort.PortailWeb.Shared
             {
 
 
-                Palette = new PaletteLight()
+                PaletteLight = new PaletteLight()
                 {
                     Primary = new(Theme.Value.PrimaryColor),
                     PrimaryLighten = Theme.Value.PrimaryLighten,
@@ -65,7 +65,7 @@ namespace Telnorex.CoffreFort.PortailWeb.Shared
                     SecondaryContrastText = new(Theme.Value.SecondaryContrastText),
                     Divider = new(Theme.Value.DividerColor),
                     ActionDefault = new(Theme.Value.PrimaryColor),
-                    BackgroundGrey = new(Theme.Value.BackgroundGrey),
+                    BackgroundGray = new(Theme.Value.BackgroundGrey),
                     HoverOpacity = 0.1
                 },
                 Typography = new Typography()

@@ -1,0 +1,10 @@
+namespace Telnorex.CoffreFort.Portail.Model.Enum
+{
+    public enum DeadLineNotifType
+    {
+        SevenDays,
+        FifteenDays,
+        OneMonth,
+        ThreeMonths
+    }
+}
