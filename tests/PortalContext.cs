@@ -21,6 +21,8 @@ public abstract class PortalContext : BunitContext, IAsyncLifetime
 
     protected Store Store => Api.Services.GetRequiredService<Store>();
 
+    protected static readonly TimeSpan Wait = TimeSpan.FromSeconds(5);
+
     protected virtual string[] ApiArgs => [];
 
     public async Task InitializeAsync()
@@ -34,6 +36,7 @@ public abstract class PortalContext : BunitContext, IAsyncLifetime
         // bUnit's placeholders give way to the real authorization services that the portal registers.
         Services.RemoveAll<IAuthorizationService>();
         Services.RemoveAll<IAuthorizationPolicyProvider>();
+        Services.AddSingleton<IConfiguration>(configuration);
         Program.AddPortailServices(Services, configuration);
         JSInterop.Mode = JSRuntimeMode.Loose;
     }
@@ -62,4 +65,8 @@ public abstract class PortalContext : BunitContext, IAsyncLifetime
                 builder.AddAttribute(4, name, value);
             builder.CloseComponent();
         });
+
+    /// <summary>Clicks the item of the open menu that holds the text.</summary>
+    protected static void ClickMenuItem(IRenderedComponent<IComponent> cut, string text) =>
+        cut.WaitForAssertion(() => cut.FindAll(".mud-popover-open .mud-list-item").Single(item => item.TextContent.Contains(text)).Click(), Wait);
 }
