@@ -1,6 +1,5 @@
 using Bunit;
 using Microsoft.AspNetCore.Components;
-using Microsoft.Extensions.DependencyInjection;
 using Telnorex.CoffreFort.PortailWeb.Pages;
 
 namespace Telnorex.CoffreFort.PortailWeb.Tests;

@@ -174,9 +174,12 @@ public static class StandInApi
         api.MapPost("/terms/import", (ImportRequest request, Store store) =>
         {
             // First sheet: a header row, then one term a row: user login, term name, date.
+            if (request.File == null)
+                return Error("Le fichier Excel est obligatoire");
             var imported = new List<Term>();
-            using (var reader = ExcelReaderFactory.CreateBinaryReader(new MemoryStream(request.File)))
+            try
             {
+                using var reader = ExcelReaderFactory.CreateBinaryReader(new MemoryStream(request.File));
                 reader.Read();
                 for (int row = 2; reader.Read(); row++)
                 {
@@ -190,6 +193,10 @@ public static class StandInApi
                         return Error($"Ligne {row} : la date est invalide");
                     imported.Add(new Term { Login = user.Email, Name = Convert.ToString(reader.GetValue(1)) ?? "", LimitDate = date, DeadLineNotif = request.DeadLineNotif });
                 }
+            }
+            catch (Exception e) when (e is ExcelDataReader.Exceptions.ExcelReaderException or IOException)
+            {
+                return Error("Le fichier n'est pas un fichier Excel (.xls) lisible");
             }
             foreach (var term in imported)
             {
