@@ -46,7 +46,7 @@ public class TermTests : PortalContext
 
         var date = DateTime.Today.AddMonths(1);
         cut.WaitForAssertion(() => Assert.Contains($"PERMIS POIDS LOURD | 15/{date:MM/yyyy} | 3 mois avant", Rows(cut)), Wait);
-        Assert.Empty(cut.FindAll(".mud-dialog"));
+        cut.WaitForAssertion(() => Assert.Empty(cut.FindAll(".mud-dialog")), Wait);
     }
 
     [Fact]
