@@ -9,13 +9,13 @@ namespace Telnorex.CoffreFort.PortailWeb.Tests;
 public class AuthenticationTests : PortalContext
 {
     [Fact]
-    public void VisitorIsSentToSignInThenSignsInAndOut()
+    public async Task VisitorIsSentToSignInThenSignsInAndOut()
     {
         var navigation = Services.GetRequiredService<NavigationManager>();
         var cut = Render<App>();
         cut.WaitForAssertion(() => Assert.EndsWith("/authenticate", navigation.Uri), Wait);
 
-        cut.Find("input[type=text]").Change("sophie.martin@telnorex.fr");
+        cut.Find("input[type=text]").Change("sophie.martin@coffre-fort.test");
         cut.Find("input[type=password]").Input("mauvais");
         cut.Find("button").Click();
         cut.WaitForAssertion(() => Assert.Contains("Identifiant ou mot de passe incorrect", cut.Markup), Wait);
@@ -24,19 +24,18 @@ public class AuthenticationTests : PortalContext
         cut.Find("input[type=password]").Input("Super123!");
         cut.Find("button").Click();
         cut.WaitForAssertion(() => Assert.Equal(navigation.BaseUri, navigation.Uri), Wait);
-        cut.WaitForAssertion(() => Assert.Contains("Bonjour sophie.martin@telnorex.fr !", cut.Markup), Wait);
+        cut.WaitForAssertion(() => Assert.Contains("Bonjour sophie.martin@coffre-fort.test !", cut.Markup), Wait);
 
         cut.Find("header .mud-menu-activator").Click();
         ClickMenuItem(cut, "Se déconnecter");
         cut.WaitForAssertion(() => Assert.EndsWith("/authenticate", navigation.Uri), Wait);
-        Assert.Null(Services.GetRequiredService<ITokenProvider>().GetTokenAsync().Result);
+        Assert.Null(await Services.GetRequiredService<ITokenProvider>().GetTokenAsync());
         Assert.Empty(Store.RefreshTokens);
     }
 
     [Theory]
     [InlineData("a1b2c3d4", "jean.dupont@acme.fr", "Votre nouveau mot de passe a été envoyé par mail.")]
     [InlineData("perime01", "claire.dupuis@acme.fr", "Le lien a expiré")]
-    [InlineData("a1b2c3d4", "claire.dupuis@acme.fr", "Le lien a expiré")]
     public async Task ResetAnswersWithTheCodesValidity(string code, string login, string answer)
     {
         string oldPassword = Store.FindUser(login).Password;

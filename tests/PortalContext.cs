@@ -47,7 +47,7 @@ public abstract class PortalContext : BunitContext, IAsyncLifetime
         await Api.DisposeAsync();
     }
 
-    protected Task SignInAsync(string login = "sophie.martin@telnorex.fr", string password = "Super123!") =>
+    protected Task SignInAsync(string login = "sophie.martin@coffre-fort.test", string password = "Super123!") =>
         Services.GetRequiredService<ILoginService>().LoginAsync(login, password, false);
 
     /// <summary>Renders the component beside the popover, dialog and snackbar providers that MainLayout and App give it.</summary>

@@ -22,11 +22,11 @@ public class UserTests : PortalContext
     [Fact]
     public async Task AnAdminManagesOnlyUsers()
     {
-        await SignInAsync("alain.durand@telnorex.fr", "Admin123!");
+        await SignInAsync("alain.durand@coffre-fort.test", "Admin123!");
         var cut = RenderPage<Accueil>();
         cut.WaitForAssertion(() => Assert.Equal(6, cut.FindAll("tbody tr").Count), Wait);
 
-        Assert.Equal(1, OpenRowMenu(cut, "alain.durand@telnorex.fr"));
+        Assert.Equal(1, OpenRowMenu(cut, "alain.durand@coffre-fort.test"));
         cut.Find(".mud-overlay").Click();
         Assert.Equal(4, OpenRowMenu(cut, "claire.dupuis@acme.fr"));
         cut.Find(".mud-overlay").Click();
@@ -64,7 +64,7 @@ public class UserTests : PortalContext
     public async Task DeleteRemovesTheUserOnlyOnceConfirmed()
     {
         await SignInAsync();
-        var cut = RenderPage<Accueil>();
+        var cut = Render<App>();
         cut.WaitForAssertion(() => Assert.Equal(6, cut.FindAll("tbody tr").Count), Wait);
 
         OpenRowMenu(cut, "claire.dupuis@acme.fr");
@@ -77,6 +77,7 @@ public class UserTests : PortalContext
         cut.WaitForAssertion(() => cut.FindAll("button").Single(b => b.TextContent == "Confirmer la suppression").Click(), Wait);
         cut.WaitForAssertion(() => Assert.Equal(5, cut.FindAll("tbody tr").Count), Wait);
         Assert.Null(Store.FindUser("claire.dupuis@acme.fr"));
+        Assert.Contains("4 utilisateurs actifs", cut.Markup);
     }
 
     [Fact]

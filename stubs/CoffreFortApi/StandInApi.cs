@@ -1,7 +1,6 @@
 // Stand-in for the vault's web API, which can't be had here (see README): a minimal API over the in-memory Store.
 // It signs its own JWTs (claims unique_name and role) and refuses every call but sign-in, refresh and reset without one.
 // Mails are written to the console.
-using System.Security.Claims;
 using System.Security.Cryptography;
 using System.Text;
 using ExcelDataReader;
@@ -96,7 +95,7 @@ public static class StandInApi
         auth.MapPost("/reset-password", (ResetRequest request, Store store) =>
         {
             var code = store.ResetCodes.FirstOrDefault(c => c.Code == request.Code && string.Equals(c.Login, request.Login, StringComparison.OrdinalIgnoreCase));
-            var user = store.FindUser(request.Login ?? "");
+            var user = store.FindUser(request.Login);
             if (code == null || user == null || code.Expires < DateTime.UtcNow)
                 return Error("Lien invalide ou expiré");
             store.ResetCodes.Remove(code);
