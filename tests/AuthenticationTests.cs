@@ -31,6 +31,10 @@ public class AuthenticationTests : PortalContext
         cut.WaitForAssertion(() => Assert.EndsWith("/authenticate", navigation.Uri), Wait);
         Assert.Null(await Services.GetRequiredService<ITokenProvider>().GetTokenAsync());
         Assert.Empty(Store.RefreshTokens);
+
+        cut.InvokeAsync(() => navigation.NavigateTo("/Contrats"));
+        cut.WaitForAssertion(() => Assert.EndsWith("/authenticate", navigation.Uri), Wait);
+        cut.WaitForAssertion(() => Assert.Contains("Bienvenue !", cut.Markup), Wait);
     }
 
     [Theory]

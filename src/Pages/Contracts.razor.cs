@@ -2,6 +2,7 @@ using System.Linq.Expressions;
 using Telnorex.CoffreFort.Portail.BLL;
 using Telnorex.CoffreFort.Portail.Model;
 using Telnorex.CoffreFort.PortailWeb.Shared.Confirmation;
+using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
@@ -9,6 +10,7 @@ using MudBlazor;
 
 namespace Telnorex.CoffreFort.PortailWeb.Pages
 {
+    [Authorize]
     [Route("/Contrats")]
     public class Contracts : ComponentBase
     {
