@@ -73,3 +73,16 @@ public class TokenRefreshTests : PortalContext
         Assert.NotEmpty(await Services.GetRequiredService<IUserService>().GetListUsersAsync());
     }
 }
+
+public class TokenExpiredOnArrivalTests : PortalContext
+{
+    protected override string[] ApiArgs => ["--Jwt:LifetimeSeconds=0"];
+
+    [Fact]
+    public async Task ARefreshedTokenThatStillLooksExpiredIsReturnedWithoutAnotherRefresh()
+    {
+        await SignInAsync();
+        string token = await Services.GetRequiredService<ITokenProvider>().GetTokenAsync().WaitAsync(Wait);
+        Assert.Equal(token, Store.RefreshTokens.Values.Single());
+    }
+}

@@ -14,6 +14,20 @@ public class TermTests : PortalContext
     private static IElement Button(IRenderedComponent<IComponent> cut, string text) =>
         cut.FindAll("button").Single(b => b.TextContent.Trim() == text);
 
+    /// <summary>Renders the users page and opens its import dialog with the delay "1 mois avant".</summary>
+    private IRenderedComponent<IComponent> OpenImportDialog()
+    {
+        var cut = RenderPage<Accueil>();
+        Button(cut, "Importer des échéances en masse").Click();
+        cut.WaitForAssertion(() => cut.Find(".mud-dialog .mud-select .mud-input-control").Click(), Wait);
+        ClickMenuItem(cut, "1 mois avant");
+        return cut;
+    }
+
+    /// <summary>Drops the file on the import dialog: the bytes given, else those of tests/Data.</summary>
+    private static void Upload(IRenderedComponent<IComponent> cut, string file, byte[]? bytes = null) =>
+        cut.FindComponent<InputFile>().UploadFiles(InputFileContent.CreateFromBinary(bytes ?? File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "Data", file)), file));
+
     [Fact]
     public async Task TermsPageListsTheUsersTerms()
     {
@@ -77,12 +91,8 @@ public class TermTests : PortalContext
     {
         await SignInAsync();
         int before = Store.Terms.Count;
-        var cut = RenderPage<Accueil>();
-        Button(cut, "Importer des échéances en masse").Click();
-
-        cut.WaitForAssertion(() => cut.Find(".mud-dialog .mud-select .mud-input-control").Click(), Wait);
-        ClickMenuItem(cut, "1 mois avant");
-        cut.FindComponent<InputFile>().UploadFiles(InputFileContent.CreateFromBinary(File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "Data", file)), file));
+        var cut = OpenImportDialog();
+        Upload(cut, file);
         cut.WaitForAssertion(() => Assert.Contains(file, cut.Find(".mud-dialog").TextContent), Wait);
         Button(cut, "IMPORTER").Click();
 
@@ -90,5 +100,23 @@ public class TermTests : PortalContext
         Assert.Equal(added, Store.Terms.Count - before);
         Assert.All(Store.Terms.Skip(before), t => Assert.Equal(2, t.DeadLineNotif));
         Assert.Equal(added == 0, cut.FindAll(".mud-dialog").Count == 1);
+    }
+
+    [Fact]
+    public async Task AFileOver500KiBIsRefusedAndTheEarlierFileIsDropped()
+    {
+        await SignInAsync();
+        int before = Store.Terms.Count;
+        var cut = OpenImportDialog();
+        Upload(cut, "import-terms.xls");
+        cut.WaitForAssertion(() => Assert.Contains("import-terms.xls", cut.Find(".mud-dialog").TextContent), Wait);
+        Upload(cut, "gros.xls", new byte[600 * 1024]);
+
+        cut.WaitForAssertion(() => Assert.Contains("exceeds the maximum of 512000 bytes", cut.Markup), Wait);
+        Assert.DoesNotContain("gros.xls", cut.Find(".mud-dialog").TextContent);
+        Assert.Empty(cut.FindAll(".mud-dialog .mud-progress-circular"));
+        Button(cut, "IMPORTER").Click();
+        cut.WaitForAssertion(() => Assert.Contains("Le fichier Excel est obligatoire", cut.Markup), Wait);
+        Assert.Equal(before, Store.Terms.Count);
     }
 }

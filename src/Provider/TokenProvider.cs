@@ -61,7 +61,7 @@ public class TokenProvider : SimpleWebApiRepository, ITokenProvider
                     {
                         bool valid = true;   
                         if (notBefore != null) {
-                            valid = securityToken.ValidFrom.ToUniversalTime() >= notBefore.Value.ToUniversalTime();
+                            valid = DateTime.UtcNow >= notBefore.Value.ToUniversalTime();
                         }
 
                         bool expired = false;
@@ -94,7 +94,7 @@ public class TokenProvider : SimpleWebApiRepository, ITokenProvider
                 var response = await base.PostAsync<UserLoginResponseDto>(_apiSettings.BaseUrl + _apiSettings.RefreshTokenEndPoint, request);
                 await SetTokenAsync(response.AccessToken, response.RefreshToken, _keepAuth);
 
-                return await GetTokenAsync();
+                return _accessToken;
 
             }
         }

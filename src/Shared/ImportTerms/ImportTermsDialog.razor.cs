@@ -68,21 +68,31 @@ namespace Telnorex.CoffreFort.PortailWeb.Shared.ImportTerms
             ClearDragClass();
             this.uploadingFile = true;
             this.fileName = e.File.Name;
-            // 500 KiB cap (1024 * 500 = 512000 bytes); OpenReadStream throws if the selected file
-            // is larger.
-            long maxFileSize = 1024 * 500;
-            using Stream stream = e.File.OpenReadStream(maxFileSize);
-            // The whole file is buffered in memory so it can be held as a byte array on the form
-            // model until submit.
-            using var ms = new MemoryStream();
-            await stream.CopyToAsync(ms);
-            this.FormModel.File = ms.ToArray();
+            try
+            {
+                // 500 KiB cap (1024 * 500 = 512000 bytes); OpenReadStream throws if the selected file
+                // is larger.
+                long maxFileSize = 1024 * 500;
+                using Stream stream = e.File.OpenReadStream(maxFileSize);
+                // The whole file is buffered in memory so it can be held as a byte array on the form
+                // model until submit.
+                using var ms = new MemoryStream();
+                await stream.CopyToAsync(ms);
+                this.FormModel.File = ms.ToArray();
+            }
+            catch (Exception ex)
+            {
+                // Neither the refused file's name nor an earlier file's bytes stay on the form.
+                await Clear();
+                this.Snackbar.Add(ex.Message, Severity.Error);
+            }
             this.uploadingFile = false; 
         }
 
         private async Task Clear()
         {
             this.fileName = null;
+            this.FormModel.File = null;
             ClearDragClass();
             await Task.Delay(100);
         }
