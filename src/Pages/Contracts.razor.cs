@@ -14,20 +14,6 @@ namespace Telnorex.CoffreFort.PortailWeb.Pages
     [Route("/Contrats")]
     public class Contracts : ComponentBase
     {
-        /// <summary>
-        /// SVG inner markup passed to the Icon attributes of MudBlazor components; every icon
-        /// includes a 24x24 invisible bounding path.
-        /// </summary>
-        private const string MailIcon = "<path d=\"M0 0h24v24H0z\" fill=\"none\"/><path d=\"M20 4H4c-1.1 0-1.99.9-1.99 2L2 18c0 1.1.9 2 2 2h16c1.1 0 2-.9 2-2V6c0-1.1-.9-2-2-2zm0 14H4V8l8 5 8-5v10zm-8-7L4 6h16l-8 5z\"/>";
-
-        private const string ArrowDropDownIcon = "<path d=\"M0 0h24v24H0z\" fill=\"none\"/><path d=\"M7 10l5 5 5-5z\"/>";
-
-        private const string PendingIcon = "<g><rect fill=\"none\" height=\"24\" width=\"24\"/></g><g><path d=\"M6,2l0.01,6L10,12l-3.99,4.01L6,22h12v-6l-4-4l4-3.99V2H6z M16,16.5V20H8v-3.5l4-4L16,16.5z\"/></g>";
-
-        private const string CheckIcon = "<path d=\"M0 0h24v24H0z\" fill=\"none\"/><path d=\"M9 16.2L4.8 12l-1.4 1.4L9 19 21 7l-1.4-1.4L9 16.2z\"/>";
-
-        private const string CloseIcon = "<path d=\"M0 0h24v24H0z\" fill=\"none\"/><path d=\"M19 6.41L17.59 5 12 10.59 6.41 5 5 6.41 10.59 12 5 17.59 6.41 19 12 13.41 17.59 19 19 17.59 13.41 12z\"/>";
-
         [Inject]
         private IContractService ContractService { get; set; }
 
@@ -212,8 +198,8 @@ namespace Telnorex.CoffreFort.PortailWeb.Pages
                 toolBarBuilder.AddAttribute(21, "Size", Size.Medium);
                 toolBarBuilder.AddAttribute(22, "Color", Color.Primary);
                 toolBarBuilder.AddAttribute(23, "FullWidth", true);
-                toolBarBuilder.AddAttribute(24, "StartIcon", MailIcon);
-                toolBarBuilder.AddAttribute(25, "EndIcon", ArrowDropDownIcon);
+                toolBarBuilder.AddAttribute(24, "StartIcon", Icons.Material.Filled.MailOutline);
+                toolBarBuilder.AddAttribute(25, "EndIcon", Icons.Material.Filled.ArrowDropDown);
                 toolBarBuilder.AddAttribute(26, "AnchorOrigin", Origin.BottomLeft);
                 toolBarBuilder.AddAttribute(27, "TransformOrigin", Origin.TopLeft);
                 // The menu items are built from CompaniesList at render time, so the menu lists
@@ -360,19 +346,19 @@ namespace Telnorex.CoffreFort.PortailWeb.Pages
                 // No value means still pending, true means approved, and false means refused.
                 if (!context.Item.IsApproved.HasValue)
                 {
-                    icon = PendingIcon;
+                    icon = Icons.Material.Filled.HourglassTop;
                     color = Color.Warning;
                     label = "En attente";
                 }
                 else if (context.Item.IsApproved.GetValueOrDefault())
                 {
-                    icon = CheckIcon;
+                    icon = Icons.Material.Filled.Done;
                     color = Color.Success;
                     label = "Validé";
                 }
                 else
                 {
-                    icon = CloseIcon;
+                    icon = Icons.Material.Filled.Close;
                     color = Color.Error;
                     label = "Refusé";
                 }
@@ -436,7 +422,7 @@ namespace Telnorex.CoffreFort.PortailWeb.Pages
                 else
                 {
                     buttonBuilder.OpenComponent<MudIcon>(13);
-                    buttonBuilder.AddAttribute(14, "Icon", MailIcon);
+                    buttonBuilder.AddAttribute(14, "Icon", Icons.Material.Filled.MailOutline);
                     buttonBuilder.AddAttribute(15, "Class", "mr-1");
                     buttonBuilder.CloseComponent();
                 }

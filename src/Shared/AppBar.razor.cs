@@ -169,8 +169,7 @@ namespace Telnorex.CoffreFort.PortailWeb.Shared
                     activatorContent.CloseComponent();
 
                     activatorContent.OpenComponent<MudIconButton>(39);
-                    // Raw SVG path markup is passed as the icon, as MudBlazor icon strings expect.
-                    activatorContent.AddAttribute(40, "Icon", "<path d=\"M0 0h24v24H0z\" fill=\"none\"/><path d=\"M7 10l5 5 5-5z\"/>");
+                    activatorContent.AddAttribute(40, "Icon", Icons.Material.Filled.ArrowDropDown);
                     activatorContent.AddAttribute(41, "Color", Color.Tertiary);
                     activatorContent.CloseComponent();
                 }));
