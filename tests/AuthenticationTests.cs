@@ -2,7 +2,7 @@ using Bunit;
 using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.DependencyInjection;
 using Telnorex.CoffreFort.Portail.BLL;
-using Telnorex.CoffreFort.PortailWeb.TelnoRex_CoffreFort_PortailWeb.Pages;
+using Telnorex.CoffreFort.PortailWeb.Pages;
 
 namespace Telnorex.CoffreFort.PortailWeb.Tests;
 
