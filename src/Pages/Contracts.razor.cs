@@ -256,7 +256,7 @@ namespace Telnorex.CoffreFort.PortailWeb.Pages
             builder.AddAttribute(38, "Elevation", 0);
             builder.AddAttribute(39, "Class", "user-table pt-5 px-4");
             // Bound directly to the list loaded in OnInitializedAsync.
-            builder.AddAttribute(40, "Items", (IEnumerable<ContractModel>)ContractsList);
+            builder.AddAttribute(40, "Items", ContractsList);
             builder.AddAttribute(41, "Hover", true);
             builder.AddAttribute(42, "Breakpoint", Breakpoint.Sm);
             builder.AddAttribute(43, "LoadingProgressColor", Color.Info);
@@ -288,7 +288,7 @@ namespace Telnorex.CoffreFort.PortailWeb.Pages
             RenderPropertyColumn(builder, 90, x => x.IsApproved, "Approuvé", RenderApprovalCell);
 
             builder.OpenComponent<TemplateColumn<ContractModel>>(100);
-            builder.AddAttribute(101, "Sortable", (bool?)false);
+            builder.AddAttribute(101, "Sortable", false);
             // The reminder column is not sortable because it has no bound property.
             builder.AddAttribute(102, "CellTemplate", (RenderFragment<CellContext<ContractModel>>)RenderReminderCell);
             builder.CloseComponent();

@@ -191,9 +191,9 @@ namespace Telnorex.CoffreFort.PortailWeb.Pages
             builder.OpenComponent<MudDataGrid<TermModel>>(0);
             builder.AddAttribute(1, "Elevation", 0);
             builder.AddAttribute(2, "Class", "user-table pt-5 mx-16 flex-grow-0 paper-shadow");
-            builder.AddAttribute(3, "Items", (IEnumerable<TermModel>)UserTerms);
+            builder.AddAttribute(3, "Items", UserTerms);
             builder.AddAttribute(4, "Hover", true);
-            builder.AddAttribute(5, "Dense", (object)true);
+            builder.AddAttribute(5, "Dense", true);
             builder.AddAttribute(6, "Breakpoint", Breakpoint.Sm);
             builder.AddAttribute(7, "LoadingProgressColor", Color.Info);
             builder.AddAttribute(8, "Height", "55vh");
@@ -205,7 +205,7 @@ namespace Telnorex.CoffreFort.PortailWeb.Pages
                 AddPropertyColumn(columns, 13, x => DeadLineNotifTypeStringConverter.GetDeadlineNotifTypeString(x.DeadLineNotif), "Délai de notification de rappel");
 
                 columns.OpenComponent<TemplateColumn<TermModel>>(14);
-                columns.AddAttribute(15, "Sortable", (bool?)false);
+                columns.AddAttribute(15, "Sortable", false);
                 columns.AddAttribute(16, "CellTemplate", (RenderFragment<CellContext<TermModel>>)(context => cell =>
                 {
                     cell.OpenComponent<MudIconButton>(17);

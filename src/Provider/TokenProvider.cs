@@ -69,8 +69,7 @@ public class TokenProvider : SimpleWebApiRepository, ITokenProvider
                           expired = DateTime.UtcNow > securityToken.ValidTo.ToUniversalTime();
                         }
 
-                        bool all = valid && !expired;
-                        return all;
+                        return valid && !expired;
                     },
                     ValidateIssuerSigningKey = false,
                     ValidateAudience = false,
@@ -81,13 +80,12 @@ public class TokenProvider : SimpleWebApiRepository, ITokenProvider
                     ValidateWithLKG = false,
                     SignatureValidator = (string token, TokenValidationParameters parameters) =>
                     {
-                        var jwt = new JwtSecurityToken(token);
-                        return jwt;
+                        return new JwtSecurityToken(token);
                     }
-                }, out SecurityToken validatedToken);
+                }, out _);
                 return _accessToken;
             }
-            catch (SecurityTokenInvalidLifetimeException ex)
+            catch (SecurityTokenInvalidLifetimeException)
             {                
                 var request = new RefreshTokenRequestDto() { AccessToken = _accessToken, RefreshToken = _refreshToken };
                     

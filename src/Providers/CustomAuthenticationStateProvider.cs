@@ -29,7 +29,7 @@ public class CustomAuthenticationStateProvider : AuthenticationStateProvider, IC
             .Where(x => x.Type == "unique_name")
             .FirstOrDefault();
 
-        return userNameClaim?.Value.ToString();
+        return userNameClaim?.Value;
     }
     public override async Task<AuthenticationState> GetAuthenticationStateAsync()
     {

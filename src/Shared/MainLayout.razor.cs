@@ -100,7 +100,7 @@ namespace Telnorex.CoffreFort.PortailWeb.Shared
 
             builder.OpenComponent<MudDialogProvider>(2);
             // Dialogs default to having no header across the whole app.
-            builder.AddAttribute(3, "NoHeader", (bool?)true);
+            builder.AddAttribute(3, "NoHeader", true);
             builder.CloseComponent();
 
             builder.OpenComponent<MudSnackbarProvider>(4);

@@ -61,7 +61,7 @@ public class AddTermDialog : ComponentBase
                 fields.CloseComponent();
 
                 fields.OpenComponent<MudDatePicker>(14);
-                fields.AddAttribute(15, "MinDate", (DateTime?)DateTime.Now);
+                fields.AddAttribute(15, "MinDate", DateTime.Now);
                 fields.AddAttribute(16, "Color", Color.Secondary);
                 fields.AddAttribute(17, "RequiredError", "La date est obligatoire");
                 fields.AddAttribute(18, "Placeholder", "Date limite de validité");

@@ -131,7 +131,7 @@ public class UpdateTermDialog : ComponentBase
         builder.OpenComponent<MudDatePicker>(8);
         // DateTime.Now includes the time of day, so the picker's lower bound is this moment in the
         // browser's local time, and it is fixed when this fragment renders.
-        builder.AddAttribute(9, "MinDate", (DateTime?)DateTime.Now);
+        builder.AddAttribute(9, "MinDate", DateTime.Now);
         builder.AddAttribute(10, "Color", Color.Secondary);
         builder.AddAttribute(11, "RequiredError", "La date est obligatoire");
         builder.AddAttribute(12, "Placeholder", "Date limite de validité");
