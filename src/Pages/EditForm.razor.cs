@@ -55,7 +55,7 @@ namespace Telnorex.CoffreFort.PortailWeb.Pages
             }
         }
 
-        public async Task CreateUser()
+        public async Task UpdateUser()
         {
             // IsValid is read only after Validate has checked the Required fields.
             await form.Validate();

@@ -24,8 +24,8 @@ public class CustomAuthenticationStateProvider : AuthenticationStateProvider, IC
 
     public async Task<string> GetUniqueName()
     {
-        var identities = await GetAuthenticationStateAsync();
-        var userNameClaim = identities.User.Claims
+        var authState = await GetAuthenticationStateAsync();
+        var userNameClaim = authState.User.Claims
             .Where(x => x.Type == "unique_name")
             .FirstOrDefault();
 
